@@ -152,6 +152,8 @@ public class EndlessGameCtrl : MonoBehaviour
         FlushHightestScore();
 
         IsCompleteNoviceGuide();
+
+        getKeyboardEcs();
     }
 
     private void FixedUpdate()
@@ -517,43 +519,43 @@ public class EndlessGameCtrl : MonoBehaviour
         //根据得分不同返回不同权重数
         if (m_score >= 0 && m_score <= 50)
         {
-            n = (int)(m_dataED[index].weights[1] * 100);
+            n = (int)(m_dataED[index].weights[0] * 100);
         }
         else if (m_score > 50 && m_score <= 120)
         {
-            n = (int)(m_dataED[index].weights[2] * 100);
+            n = (int)(m_dataED[index].weights[1] * 100);
         }
         else if (m_score > 120 && m_score <= 180)
         {
-            n = (int)(m_dataED[index].weights[3] * 100);
+            n = (int)(m_dataED[index].weights[2] * 100);
         }
         else if (m_score > 180 && m_score <= 250)
         {
-            n = (int)(m_dataED[index].weights[4] * 100);
+            n = (int)(m_dataED[index].weights[3] * 100);
         }
         else if (m_score > 250 && m_score <= 300)
         {
-            n = (int)(m_dataED[index].weights[5] * 100);
+            n = (int)(m_dataED[index].weights[4] * 100);
         }
         else if (m_score > 300 && m_score <= 500)
         {
-            n = (int)(m_dataED[index].weights[6] * 100);
+            n = (int)(m_dataED[index].weights[5] * 100);
         }
         else if (m_score > 500 && m_score <= 800)
         {
-            n = (int)(m_dataED[index].weights[7] * 100);
+            n = (int)(m_dataED[index].weights[6] * 100);
         }
         else if (m_score > 800 && m_score <= 1500)
         {
-            n = (int)(m_dataED[index].weights[8] * 100);
+            n = (int)(m_dataED[index].weights[7] * 100);
         }
         else if (m_score > 1500 && m_score <= 3000)
         {
-            n = (int)(m_dataED[index].weights[9] * 100);
+            n = (int)(m_dataED[index].weights[8] * 100);
         }
         else if (m_score > 3000)
         {
-            n = (int)(m_dataED[index].weights[9] * 100);
+            n = (int)(m_dataED[index].weights[8] * 100);
         }
 
         return n;

@@ -154,6 +154,7 @@ public class GameControll : MonoBehaviour
         FlushHightestScore();
         RefreshSlider();
         IsCompleteNoviceGuide();
+        getKeyboardEcs();
     }
 
     /// <summary>
@@ -500,7 +501,7 @@ public class GameControll : MonoBehaviour
     {
         m_dataLD = GameData.Instance.m_dataLD;
         m_dataID = GameData.Instance.m_dataID;
-        m_maxLevel = m_dataID.Length;
+        m_maxLevel = m_dataID.Length - 1;
         m_level = PlayerPrefs.GetInt("GameLevel", 1);
         m_targetCount = m_dataLD[m_level].targetCount;
         m_itemColorID = m_dataLD[m_level].itemColorId;

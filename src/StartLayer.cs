@@ -30,6 +30,11 @@ public class StartLayer : MonoBehaviour
         
         m_startBtnEndless = GameObject.Find("StartBtnEndless").GetComponent<Button>();
         m_startBtnEndless.onClick.AddListener(OnStartBtnEndlessClick);
+
+        //设置按钮
+        m_settingBtn = GameObject.Find("SettingBtn").GetComponent<Button>();
+        m_settingBtn.onClick.AddListener(OnSettingBtnClick);
+        m_setBg = GameObject.Find("SetBg");
         
         //重置
         PlayerPrefs.SetInt("CurSorce",0);
