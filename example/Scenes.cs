@@ -106,15 +106,8 @@ public static class Scenes
         if (endless)
         {
             EndlessGameCtrl ctrl = controller.AddComponent<EndlessGameCtrl>();
+            Inspect(ctrl, guide);
             ctrl.m_prefabsPool = s_levelPool.Take(5).ToArray();
-            ctrl.m_safePrefabs = s_safe;
-            ctrl.m_CylinderPrefab = s_cylinderPrefab;
-            ctrl.m_moveSign = s_moveSign;
-            ctrl.m_flutter = s_flutter;
-            ctrl.m_noviceGuide = guide;
-            ctrl.m_colors = Colors;
-            ctrl.m_sectorMaterial = s_sector;
-            ctrl.m_cylinderMaterial = s_cylinder;
             ctrl.m_rate = 100;
             EndlessReviveLayer reviveLayer = revive.gameObject.AddComponent<EndlessReviveLayer>();
             reviveLayer.m_higText = UI("higText", revivePanel, typeof(Text)).GetComponent<Text>();
@@ -125,16 +118,9 @@ public static class Scenes
             return;
         }
         GameControll game = controller.AddComponent<GameControll>();
+        Inspect(game, guide);
         game.m_prefabs = new GameObject[20];
         game.m_prefabsPool = s_levelPool;
-        game.m_safePrefabs = s_safe;
-        game.m_CylinderPrefab = s_cylinderPrefab;
-        game.m_moveSign = s_moveSign;
-        game.m_flutter = s_flutter;
-        game.m_noviceGuide = guide;
-        game.m_colors = Colors;
-        game.m_sectorMaterial = s_sector;
-        game.m_cylinderMaterial = s_cylinder;
         game.m_curLevel = UI("curLevel", canvas, typeof(Text)).GetComponent<Text>();
         game.m_nextLevel = UI("nextLevel", canvas, typeof(Text)).GetComponent<Text>();
         game.m_slider = UI("slider", canvas, typeof(Slider)).GetComponent<Slider>();
@@ -146,6 +132,17 @@ public static class Scenes
         Transform victory = UI("VictoryLayer", canvas).transform;
         UI("nextBtn", UI("VictoryPanel", victory, typeof(CanvasGroup)).transform, typeof(Button));
         victory.gameObject.AddComponent<VictoryLayer>();
+    }
+
+    /// <summary>The inspector fields that both controllers have.</summary>
+    static void Inspect(MonoBehaviour controller, GameObject guide)
+    {
+        var values = new (string, object)[]
+        {
+            ("m_safePrefabs", s_safe), ("m_CylinderPrefab", s_cylinderPrefab), ("m_moveSign", s_moveSign), ("m_flutter", s_flutter),
+            ("m_noviceGuide", guide), ("m_colors", Colors), ("m_sectorMaterial", s_sector), ("m_cylinderMaterial", s_cylinder),
+        };
+        foreach (var (field, value) in values) Set(controller, field, value);
     }
 
     /// <summary>

@@ -191,29 +191,17 @@ namespace DG.Tweening
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () =>
-            {
-                float s = target.position.y;
-                return k => { Vector3 p = target.position; p.y = Lerp(s, endValue, k); target.position = p; };
-            });
+            return Axis(target, endValue, duration, 1, () => target.position, v => target.position = v);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () =>
-            {
-                float s = target.localPosition.y;
-                return k => { Vector3 p = target.localPosition; p.y = Lerp(s, endValue, k); target.localPosition = p; };
-            });
+            return Axis(target, endValue, duration, 1, () => target.localPosition, v => target.localPosition = v);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () =>
-            {
-                float s = target.localPosition.x;
-                return k => { Vector3 p = target.localPosition; p.x = Lerp(s, endValue, k); target.localPosition = p; };
-            });
+            return Axis(target, endValue, duration, 0, () => target.localPosition, v => target.localPosition = v);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -227,10 +215,21 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
+            return Axis(target, endValue, duration, 0, () => target.localScale, v => target.localScale = v);
+        }
+
+        /// <summary>Tweens the x (axis 0) or y (axis 1) of a vector property, leaving the others as they stand.</summary>
+        static Tweener Axis(Transform target, float endValue, float duration, int axis, Func<Vector3> get, Action<Vector3> set)
+        {
             return new Tweener(target, duration, () =>
             {
-                float s = target.localScale.x;
-                return k => { Vector3 v = target.localScale; v.x = Lerp(s, endValue, k); target.localScale = v; };
+                float s = axis == 0 ? get().x : get().y;
+                return k =>
+                {
+                    Vector3 v = get();
+                    if (axis == 0) v.x = Lerp(s, endValue, k); else v.y = Lerp(s, endValue, k);
+                    set(v);
+                };
             });
         }
 

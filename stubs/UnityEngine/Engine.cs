@@ -276,7 +276,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1080, height = 1920;
+        public static int width = 1080;
     }
 
     public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer }
