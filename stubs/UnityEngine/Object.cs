@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
 
-        public override string ToString() { return name; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
         public static bool operator ==(Object a, Object b) { return IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b); }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
@@ -195,8 +193,8 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject == null ? null : gameObject.transform; } }
-        public override string name { get { return gameObject == null ? base.name : gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+        public override string name { get { return gameObject == null ? base.name : gameObject.name; } }
+        public string tag { get { return gameObject.tag; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
@@ -243,7 +241,7 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Transform parent { get { return m_parent; } set { SetParent(value); } }
+        public Transform parent { get { return m_parent; } }
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
         public Transform root { get { return m_parent == null ? this : m_parent.root; } }
