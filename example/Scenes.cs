@@ -71,6 +71,7 @@ public static class Scenes
         var camera = new GameObject("GameCamera", typeof(CameraMove));
         var egg = new GameObject("Egg", typeof(Rigidbody), typeof(SphereCollider), typeof(MeshRenderer));
         egg.transform.position = new Vector3(0, 28, -2);
+        egg.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ;
         egg.GetComponent<SphereCollider>().radius = 0.3f;
         egg.GetComponent<MeshRenderer>().sharedMaterial = new Material { name = "egg" };
         GameObject tail = Child("tail", egg.transform, typeof(TrailRenderer));

@@ -36,6 +36,22 @@ public class EndTests
     }
 
     [Fact]
+    public void AfterADeathOnTheEdgeOfASwingingHookTheRevivedBallFallsStraightOntoTheSafeSegment()
+    {
+        Game.Play();
+        Transform hook = Game.Named(Game.Named(Game.Spawn(3, 40), "snag"), "danger");
+        Game.Over(hook);
+        // 14 degrees off, the ball meets the hook's edge, whose contact pushes it sideways.
+        GameObject.Find("GameCylinder").transform.Rotate(new Vector3(0, 14, 0));
+        Assert.True(Game.Until(() => Game.Ball.GetComponent<Rigidbody>().isKinematic, 30));
+        Engine.Frames(2);
+        Assert.Equal("", Game.Run("click freeReviveBtn"));
+        Engine.Frames(90);
+        Assert.Equal((0f, -2f), (Game.Ball.position.x, Game.Ball.position.z));
+        Assert.InRange(Game.Ball.position.y, 44, 52);
+    }
+
+    [Fact]
     public void NoAdAnUnwatchedAdOrTheCountdownGoToResults()
     {
         foreach (string way in new[] { "not ready", "not watched", "countdown" })

@@ -5,11 +5,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    [Flags]
+    public enum RigidbodyConstraints { FreezePositionX = 2, FreezePositionZ = 8 }
+
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool isKinematic;
         public float mass = 1f;
+        /// <summary>The physics step moves a body along no frozen axis.</summary>
+        public RigidbodyConstraints constraints;
+
+        /// <summary>The velocity with its frozen axes taken out.</summary>
+        internal Vector3 Constrained(Vector3 v)
+        {
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+            return v;
+        }
 
         /// <summary>Pushes the body away from position, weaker with distance, not at all past radius.</summary>
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)

@@ -202,7 +202,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Moves each free rigidbody (gravity, velocity), then tests each rigidbody's sphere against every
+        /// Moves each free rigidbody (gravity, velocity, along its free axes), then tests each rigidbody's sphere against every
         /// other enabled collider; a pair that starts to touch sends OnTriggerEnter or OnCollisionEnter.
         /// </summary>
         static void PhysicsStep(float dt)
@@ -212,7 +212,7 @@ namespace UnityEngine
             {
                 Rigidbody rb = go.GetComponent<Rigidbody>();
                 if (rb == null || rb.isKinematic) continue;
-                rb.velocity += new Vector3(0, -9.81f, 0) * dt;
+                rb.velocity = rb.Constrained(rb.velocity + new Vector3(0, -9.81f, 0) * dt);
                 go.transform.position += rb.velocity * dt;
             }
             var colliders = active.SelectMany(go => go.GetComponents<Collider>()).Where(c => c.enabled).ToList();
@@ -241,7 +241,7 @@ namespace UnityEngine
                     // An inelastic contact: the body stops moving into what it hit; nothing else is solved.
                     Vector3 normal = (sphere.transform.position - ClosestPoint(other, sphere.transform.position)).normalized;
                     float into = Vector3.Dot(rb.velocity, normal);
-                    if (into < 0) rb.velocity -= normal * into;
+                    if (into < 0) rb.velocity = rb.Constrained(rb.velocity - normal * into);
                     sphere.gameObject.SendMessage("OnCollisionEnter", new Collision(other));
                     other.gameObject.SendMessage("OnCollisionEnter", new Collision(sphere));
                 }
