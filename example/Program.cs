@@ -97,11 +97,18 @@ public static class Program
         sb.AppendLine("panels shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<CanvasGroup>().Where(g => g.alpha > 0).Select(g => g.name)));
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => Shown(t.transform))) sb.AppendLine("text " + text.name + ": " + text.text);
         foreach (Slider slider in UnityEngine.Object.FindObjectsOfType<Slider>()) sb.AppendLine("slider " + slider.name + ": " + slider.value);
+        GameObject setBg = GameObject.Find("SetBg"), guide = GameObject.Find("NoviceGuide"), camera = GameObject.Find("GameCamera");
+        if (setBg) sb.AppendLine("settings panel: " + (setBg.transform.localScale.x > 0 ? "open" : "closed"));
+        if (guide) sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "novice guide shown, finger at x {0:F0}", guide.transform.GetChild(0).localPosition.x));
+        if (camera) sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera height: {0:F2}", camera.transform.position.y));
         GameObject egg = GameObject.Find("Egg");
         if (egg)
         {
             Vector3 ball = egg.transform.position;
             sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "ball height: {0:F2}", ball.y));
+            Color colour = egg.GetComponent<MeshRenderer>().sharedMaterial.color;
+            sb.AppendLine("ball colour: " + (colour.r == 1 && colour.g == 0 && colour.b == 0 ? "red"
+                : string.Format(CultureInfo.InvariantCulture, "{0:F2}, {1:F2}, {2:F2}", colour.r, colour.g, colour.b)));
             sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "tower turn: {0:F1}", Yaw(GameObject.Find("GameCylinder").transform.rotation * Vector3.forward)));
             CliderListener next = UnityEngine.Object.FindObjectsOfType<CliderListener>()
                 .Where(l => l.transform.parent.position.y < ball.y).OrderByDescending(l => l.transform.parent.position.y).FirstOrDefault();
@@ -112,6 +119,8 @@ public static class Program
                     next.transform.parent.name, next.transform.parent.position.y, Under(next.transform.parent, ball), turn));
             }
         }
+        var sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name + (a.mute ? " (muted)" : ""));
+        if (sounds.Any()) sb.AppendLine("sounds playing: " + string.Join(", ", sounds));
         return sb.ToString().TrimEnd();
     }
 
