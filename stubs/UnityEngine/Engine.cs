@@ -241,7 +241,7 @@ namespace UnityEngine
                     // An inelastic contact: the body stops moving into what it hit; nothing else is solved.
                     Vector3 normal = (sphere.transform.position - ClosestPoint(other, sphere.transform.position)).normalized;
                     float into = Vector3.Dot(rb.velocity, normal);
-                    if (into < 0) rb.velocity = rb.Constrained(rb.velocity - normal * into);
+                    if (into < 0) rb.velocity -= normal * into;
                     sphere.gameObject.SendMessage("OnCollisionEnter", new Collision(other));
                     other.gameObject.SendMessage("OnCollisionEnter", new Collision(sphere));
                 }
