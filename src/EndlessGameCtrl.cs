@@ -492,7 +492,7 @@ public class EndlessGameCtrl : MonoBehaviour
 
         // Walks the running sum of weights and returns the first entry whose range [start, end]
         // holds n; if none matches, index 0 is used.
-        for (int i = 0; i < prefabNum - 1; i++)
+        for (int i = 0; i < prefabNum; i++)
         {
             int start = 0;
             int end = 0;

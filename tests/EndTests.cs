@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -125,6 +126,14 @@ public class EndTests
         Game.Play("StartBtnEndless");
         string[] first = Game.Children(Game.Cylinder(0)).Select(c => c.name).ToArray();
         Assert.DoesNotContain("doubleSnag(Clone)", first);
+        EndlessGameCtrl.Instance.m_score = 200;
+        var drawn = new List<string>();
+        for (int i = 0; i < 20; i++)
+        {
+            EndlessGameCtrl.Instance.CreateItemsToCylinder("Cylinder1");
+            drawn.AddRange(Game.Children(Game.Cylinder(1)).Select(c => c.name).Reverse().Take(7));
+        }
+        Assert.Contains("star(Clone)", drawn);
         EndlessGameCtrl.Instance.m_score = 1600;
         Game.Ball.position = new Vector3(0, 14, -2);
         Engine.Frames(2);

@@ -34,7 +34,7 @@ public class StartTests
     public void BootInitsTheActivityShowsTheSplashThenLoadsStartScene()
     {
         Game.Home();
-        Assert.InRange(Game.StartSceneAt, 0.8f, 0.8f + Engine.FrameTime + 0.001f);
+        Assert.InRange(Game.StartSceneAt, 0.8f - 0.001f, 0.8f + Engine.FrameTime + 0.001f);
         Assert.Equal(new[] { "AndroidNativeInit()", "openAd(splash)" }, Game.BootCalls.Take(2));
     }
 

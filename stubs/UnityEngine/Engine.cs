@@ -65,11 +65,7 @@ namespace UnityEngine
             Action[] posted = s_posted.ToArray();
             s_posted.Clear();
             foreach (Action a in posted) Guard(a);
-            foreach (MonoBehaviour b in Behaviours(false))
-            {
-                b.m_started = true;
-                Call(b, "Start", null);
-            }
+            StartBehaviours();
             float frameDelta = Time.deltaTime;
             while (s_fixedTime + FixedStep <= Time.time + 1e-6)
             {
@@ -91,6 +87,16 @@ namespace UnityEngine
             MouseX = 0;
             TouchInput = null;
             KeyDown = KeyCode.None;
+        }
+
+        /// <summary>Start for the behaviours that have not started yet.</summary>
+        static void StartBehaviours()
+        {
+            foreach (MonoBehaviour b in Behaviours(false))
+            {
+                b.m_started = true;
+                Call(b, "Start", null);
+            }
         }
 
         internal static void Register(GameObject go) { if (!go.m_isAsset) s_objects.Add(go); }
@@ -199,6 +205,7 @@ namespace UnityEngine
             s_touching.Clear();
             s_activeScene = name;
             s_scenes[name]();
+            StartBehaviours();
         }
 
         /// <summary>
