@@ -103,7 +103,6 @@ public class EndTests
         Assert.Equal(1f, Game.Panel("VictoryPanel").alpha);
         Assert.True(Game.Ball.GetComponent<Rigidbody>().isKinematic);
         Game.Run("click nextBtn");
-        Engine.Frame();
         Assert.Equal(("MainScene", "2"), (Game.Scene, Level.m_curLevel.text));
     }
 
@@ -115,7 +114,6 @@ public class EndTests
         Assert.True(Game.Until(() => Level.m_isVictory, 30));
         Assert.Equal(5, PlayerPrefs.GetInt("GameLevel", 1));
         Game.Run("click nextBtn");
-        Engine.Frame();
         Assert.Equal(("MainScene", "5"), (Game.Scene, Level.m_curLevel.text));
         Assert.Empty(Engine.Errors);
     }

@@ -39,17 +39,16 @@ static class Game
         foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
         UnityEngine.Random.InitState(7);
         SceneManager.LoadScene("StartScene");
-        Engine.Frames(2);
+        Engine.Frame();
         Engine.Errors.Clear();
         AndroidJavaObject.Calls.Clear();
     }
 
-    /// <summary>Presses a start button and lets the scene start.</summary>
+    /// <summary>Presses a start button; the scene loads and starts in that frame.</summary>
     public static void Play(string button = "StartBtnLevel", params (string key, int value)[] prefs)
     {
         Home(prefs);
         Assert.Equal("", Run("click " + button));
-        Engine.Frames(1);
     }
 
     public static string Run(string command) { return Program.Run(command); }
