@@ -125,8 +125,8 @@ public class CliderListener : MonoBehaviour
             if (t.name == "danger" || t.name == "sector" || t.name == "snag")
             {
 
-                // A "snag" is a group: each piece inside it is thrown separately and the empty
-                // group is destroyed.
+                // A "snag" is a group: each piece inside it is thrown separately, and the group
+                // is destroyed half a second later, once DeleteChild has moved its pieces out.
                 if (t.name == "snag")
                 {
                     for (int j = 0; j < t.childCount; j++)
@@ -134,7 +134,7 @@ public class CliderListener : MonoBehaviour
                         Transform tt = t.GetChild(j);
                         DeleteChild(tt, origin);
                     }
-                    Destroy(t.gameObject);
+                    Destroy(t.gameObject, 0.5f);
                 }
                 else
                 {
@@ -177,7 +177,7 @@ public class CliderListener : MonoBehaviour
                             tt.GetComponent<Renderer>().material.DOColor(c, 0.2f);
                             DeleteChild(tt, origin);
                         }
-                        Destroy(t.gameObject);
+                        Destroy(t.gameObject, 0.5f);
                     }
                     else
                     {
@@ -212,7 +212,7 @@ public class CliderListener : MonoBehaviour
                             tt.GetComponent<Renderer>().material.DOColor(c, 0.2f);
                             DeleteChild(tt, origin);
                         }
-                        Destroy(t.gameObject);
+                        Destroy(t.gameObject, 0.5f);
                     }
                     else
                     {

@@ -39,6 +39,7 @@ public class EggMove : MonoBehaviour
     private TrailRenderer m_trailRenderer;
     private Color m_originColor;
     private Tween m_tween;
+    private bool m_isBouncing;
 
     private void Awake()
     {
@@ -74,9 +75,10 @@ public class EggMove : MonoBehaviour
     {
         if (GameData.Instance.m_gameMode == GameData.GameMode.LevelMode)
         {
-            // ChangeColor runs every frame while the streak is three or more; PlayForward on a
-            // tween that has already finished leaves it at red.
-            if (GameControll.Instance.m_breakForce >= 3)
+            // ChangeColor runs every frame while the streak is three or more, except during a
+            // bounce, whose fade it would undo; PlayForward on a tween that has already finished
+            // leaves it at red.
+            if (GameControll.Instance.m_breakForce >= 3 && !m_isBouncing)
             {
                 ChangeColor();
             }
@@ -89,7 +91,7 @@ public class EggMove : MonoBehaviour
         }
         else if (GameData.Instance.m_gameMode == GameData.GameMode.EndlessMode)
         {
-            if (EndlessGameCtrl.Instance.m_breakForce >= 3)
+            if (EndlessGameCtrl.Instance.m_breakForce >= 3 && !m_isBouncing)
             {
                 ChangeColor();
             }
@@ -203,6 +205,7 @@ public class EggMove : MonoBehaviour
     /// </summary>
     private void Bounce()
     {
+        m_isBouncing = true;
         if (GameData.Instance.m_gameMode == GameData.GameMode.LevelMode)
         {
             // The red colour fades out as soon as a bounce starts.
@@ -231,6 +234,7 @@ public class EggMove : MonoBehaviour
         }
         
 
+        m_isBouncing = false;
         m_rigidbody.velocity = new Vector3(0, m_startSpeed, 0);
     }
 
@@ -292,7 +296,7 @@ public class EggMove : MonoBehaviour
 
                             DeleteChild(tt, origin);
                         }
-                        Destroy(t.gameObject);
+                        Destroy(t.gameObject, 0.5f);
                     }
                     else
                     {
@@ -329,7 +333,7 @@ public class EggMove : MonoBehaviour
 
                             DeleteChild(tt, origin);
                         }
-                        Destroy(t.gameObject);
+                        Destroy(t.gameObject, 0.5f);
                     }
                     else
                     {

@@ -203,11 +203,11 @@ public class EndlessGameCtrl : MonoBehaviour
 
                 if (m_mainCylinder)
                 {
-                    // Quaternion components, not Euler angles; after Rotate they add a small extra
-                    // turn beside the Y spin.
+                    // rotX and rotZ are quaternion components, not Euler angles; they stay 0 while
+                    // the tower turns only about its Y axis.
                     float rotX = m_mainCylinder.transform.rotation.x;
                     float rotZ = m_mainCylinder.transform.rotation.z;
-                    float rotY = m_mainCylinder.transform.rotation.y - x * m_rate0;
+                    float rotY = 0 - x * m_rate0;
                     m_mainCylinder.transform.Rotate(new Vector3(rotX, rotY, rotZ));
                 }
             }

@@ -85,6 +85,7 @@ public class EndlessReviveLayer : MonoBehaviour {
             m_isOpenTimer = true;
             m_timer = 9;
             m_timeTxt.text = m_timer.ToString();
+            ShowLayer();
         }
         else
         {
@@ -103,9 +104,6 @@ public class EndlessReviveLayer : MonoBehaviour {
     {
         if (m_isOpenTimer)
         {
-            // Runs every frame while the timer is open, so ShowLayer and its analytics event fire
-            // each frame.
-            ShowLayer();
             sequence.Play();
             m_timerBg.transform.localRotation *= Quaternion.Euler(0, 0, -60f*Time.deltaTime);
             // One tick per second of game time; the counter runs 9 down to 0 and closes at -1.

@@ -237,7 +237,7 @@ public class GameControll : MonoBehaviour
                 }
                 if (m_mainCylinder)
                 {
-                    m_mainCylinder.transform.Rotate(new Vector3(m_mainCylinder.transform.rotation.x, m_mainCylinder.transform.rotation.y + (0 - h) * m_rate0, m_mainCylinder.transform.rotation.z));
+                    m_mainCylinder.transform.Rotate(new Vector3(m_mainCylinder.transform.rotation.x, (0 - h) * m_rate0, m_mainCylinder.transform.rotation.z));
                 }
             }
         }

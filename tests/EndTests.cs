@@ -22,7 +22,10 @@ public class EndTests
     {
         Game.Play();
         Level.m_curTarget = 3;
+        int ends = AndroidJavaObject.Calls.Count(c => c.StartsWith("TJCustomEvent(zltq_end"));
         Die();
+        Engine.Frames(10);
+        Assert.Equal(ends + 1, AndroidJavaObject.Calls.Count(c => c.StartsWith("TJCustomEvent(zltq_end")));
         Assert.Equal((1f, 0f), (Game.Panel("RevivePanel").alpha, Game.Panel("SettlePanel").alpha));
         Assert.Equal("剩余：70%", Game.Text("leftText"));
         float died = Game.Ball.position.y;
@@ -147,6 +150,8 @@ public class EndTests
         Game.Play("StartBtnEndless", ("HightestScore", 50));
         EndlessGameCtrl.Instance.m_score = 37;
         Die();
+        Engine.Frames(10);
+        Assert.Single(AndroidJavaObject.Calls, c => c == "TJCustomEvent(zltq_end, 37)");
         Assert.Equal(("50", "37"), (Game.Text("higText"), Game.Text("curText")));
         Game.Run("click freeReviveBtn");
         Engine.Frame();

@@ -84,6 +84,16 @@ public class PlayTests
         Engine.Frames(30);
         Assert.All(firstPieces.Concat(fourthPieces), p => Assert.True(p == null));
         Assert.Empty(Engine.Errors);
+        foreach (int streak in new[] { 0, 3 })
+        {
+            Game.Play();
+            Transform segment = Game.Spawn(2, 40), hook = Game.Named(segment, "snag").GetChild(0);
+            Game.Over(segment.GetComponentInChildren<CliderListener>().transform);
+            Level.m_breakForce = streak;
+            Assert.True(Game.Until(() => Level.m_score > 0, 30));
+            Engine.Frames(3);
+            Assert.True(hook != null && hook.parent.name == "GameCamera");
+        }
     }
 
     [Fact]
@@ -105,18 +115,20 @@ public class PlayTests
     [Fact]
     public void InAStreakAContactSmashesTheSegmentForTenElseDangerEndsTheRun()
     {
-        foreach (string name in new[] { "sector", "danger" })
+        foreach (string name in new[] { "sector", "danger", "snag" })
         {
             Game.Play();
-            Transform segment = Game.Spawn(1, 40);
-            Transform piece = Game.Named(segment, name);
+            Transform segment = Game.Spawn(name == "snag" ? 2 : 1, 40);
+            Transform piece = name == "snag" ? Game.Named(segment, name).GetChild(0) : Game.Named(segment, name);
             Game.Over(piece);
             Level.m_breakForce = 3;
             Assert.True(Game.Until(() => Level.m_score == 10, 30));
             Assert.Equal(1, Level.m_curTarget);
             Assert.False(Level.m_isGameOver);
             Engine.Frames(3);
-            Assert.Equal("GameCamera", piece.parent.name);
+            Assert.True(piece != null && piece.parent.name == "GameCamera");
+            Assert.True(Game.Until(() => Level.m_breakForce == 0, 30));
+            Assert.Equal(Color.white, Game.Ball.GetComponent<MeshRenderer>().sharedMaterial.color);
         }
         foreach (int kind in new[] { 1, 2 })
         {
