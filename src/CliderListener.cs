@@ -115,13 +115,13 @@ public class CliderListener : MonoBehaviour
     /// </summary>
     private void RemoveItems()
     {
-        Transform child = transform.parent;
-        Vector3 origin = child.GetChild(0).position;
+        Transform segment = transform.parent;
+        Vector3 origin = segment.GetChild(0).position;
         // The loop keeps the child count and indices stable while it runs, because Destroy takes
         // effect at the end of the frame and DeleteChild reparents only after a short delay.
-        for (int i = 0; i < child.childCount; i++)
+        for (int i = 0; i < segment.childCount; i++)
         {
-            Transform t = child.GetChild(i);
+            Transform t = segment.GetChild(i);
             if (t.name == "danger" || t.name == "sector" || t.name == "snag")
             {
 
@@ -161,11 +161,11 @@ public class CliderListener : MonoBehaviour
         {
             Color[] colors = GameControll.Instance.m_colors;
             Color c = colors[GameControll.Instance.m_clearColorID];
-            Transform child = transform.parent;
-            Vector3 origin = child.GetChild(0).position;
-            for (int i = 0; i < child.childCount; i++)
+            Transform segment = transform.parent;
+            Vector3 origin = segment.GetChild(0).position;
+            for (int i = 0; i < segment.childCount; i++)
             {
-                Transform t = child.GetChild(i);
+                Transform t = segment.GetChild(i);
                 if (t.name == "danger" || t.name == "sector" || t.name == "snag")
                 {
 
@@ -196,11 +196,11 @@ public class CliderListener : MonoBehaviour
         {
             Color[] colors = EndlessGameCtrl.Instance.m_colors;
             Color c = colors[EndlessGameCtrl.Instance.m_clearColorID];
-            Transform child = transform.parent;
-            Vector3 origin = child.GetChild(0).position;
-            for (int i = 0; i < child.childCount; i++)
+            Transform segment = transform.parent;
+            Vector3 origin = segment.GetChild(0).position;
+            for (int i = 0; i < segment.childCount; i++)
             {
-                Transform t = child.GetChild(i);
+                Transform t = segment.GetChild(i);
                 if (t.name == "danger" || t.name == "sector" || t.name == "snag")
                 {
 

@@ -272,18 +272,18 @@ public class EggMove : MonoBehaviour
     /// Smash path for a collision: starts from the hit piece's parent and steps up one more level
     /// if that parent is a "snag", so the whole segment is always broken, not just the group.
     /// </summary>
-    private void RemoveItems(Collision collider)
+    private void RemoveItems(Collision collision)
     {
         if (GameData.Instance.m_gameMode == GameData.GameMode.LevelMode)
         {
             Color[] colors = GameControll.Instance.m_colors;
             Color c = colors[GameControll.Instance.m_clearColorID];
-            Transform child = collider.transform.parent;
-            if (child.name == "snag") child = child.parent;
-            Vector3 origin = child.GetChild(0).position;
-            for (int i = 0; i < child.childCount; i++)
+            Transform segment = collision.transform.parent;
+            if (segment.name == "snag") segment = segment.parent;
+            Vector3 origin = segment.GetChild(0).position;
+            for (int i = 0; i < segment.childCount; i++)
             {
-                Transform t = child.GetChild(i);
+                Transform t = segment.GetChild(i);
                 if (t.name == "danger" || t.name == "sector" || t.name == "snag")
                 {
 
@@ -315,12 +315,12 @@ public class EggMove : MonoBehaviour
         {
             Color[] colors = EndlessGameCtrl.Instance.m_colors;
             Color c = colors[EndlessGameCtrl.Instance.m_clearColorID];
-            Transform child = collider.transform.parent;
-            if (child.name == "snag") child = child.parent;
-            Vector3 origin = child.GetChild(0).position;
-            for (int i = 0; i < child.childCount; i++)
+            Transform segment = collision.transform.parent;
+            if (segment.name == "snag") segment = segment.parent;
+            Vector3 origin = segment.GetChild(0).position;
+            for (int i = 0; i < segment.childCount; i++)
             {
-                Transform t = child.GetChild(i);
+                Transform t = segment.GetChild(i);
                 if (t.name == "danger" || t.name == "sector" || t.name == "snag")
                 {
 

@@ -227,12 +227,12 @@ public class EndlessGameCtrl : MonoBehaviour
             {
                 Vector2 delta = Input.GetTouch(0).deltaPosition;
                 float rotX = m_mainCylinder.transform.rotation.x;
-                float rotY = m_mainCylinder.transform.rotation.z;
+                float rotZ = m_mainCylinder.transform.rotation.z;
                 // Dividing by screen width makes the same swipe fraction give the same spin on any
                 // resolution, e.g. a 108 px drag on a 1080 px screen with m_rate 1 gives -0.1
                 // degree.
-                float rotZ = -delta.x * m_rate / Screen.width;
-                m_mainCylinder.transform.Rotate(new Vector3(rotX, rotZ, rotY));
+                float rotY = -delta.x * m_rate / Screen.width;
+                m_mainCylinder.transform.Rotate(new Vector3(rotX, rotY, rotZ));
             }
         }
     }
@@ -388,8 +388,8 @@ public class EndlessGameCtrl : MonoBehaviour
     //刷新HightestScore
     void FlushHightestScore()
     {
-        int m_hightScore = PlayerPrefs.GetInt("HightestScore", 0);
-        if (m_score > m_hightScore)
+        int hightScore = PlayerPrefs.GetInt("HightestScore", 0);
+        if (m_score > hightScore)
         {
             PlayerPrefs.SetInt("HightestScore", m_score);
         }
@@ -445,20 +445,20 @@ public class EndlessGameCtrl : MonoBehaviour
     {
         // The spawn position is replaced right after parenting; the local position below is what
         // takes effect.
-        GameObject gaob = Instantiate(m_flutter, new Vector3(320, 606.4f, 0), Quaternion.identity);
-        gaob.transform.SetParent(GameObject.Find("Fullter").transform);
-        gaob.transform.localPosition = new Vector3(0, 20, 0);
+        GameObject flutter = Instantiate(m_flutter, new Vector3(320, 606.4f, 0), Quaternion.identity);
+        flutter.transform.SetParent(GameObject.Find("Fullter").transform);
+        flutter.transform.localPosition = new Vector3(0, 20, 0);
 
-        gaob.transform.GetComponent<Text>().text = sorce;
+        flutter.transform.GetComponent<Text>().text = sorce;
 
-        gaob.transform.DOLocalMoveY(350, 0.3f);
+        flutter.transform.DOLocalMoveY(350, 0.3f);
 
         // Pops to full size, then rises from 350 to 500 and destroys itself, so each pickup text
         // lives about 0.5 s.
         Sequence mySequence = DOTween.Sequence();
-        mySequence.Append(gaob.transform.DOScale(1f, 0.3f));                                         //放大
-        mySequence.Append(gaob.transform.DOLocalMoveY(500, 0.2f).OnComplete(() => {                 //上升并销毁
-            Destroy(gaob);
+        mySequence.Append(flutter.transform.DOScale(1f, 0.3f));                                      //放大
+        mySequence.Append(flutter.transform.DOLocalMoveY(500, 0.2f).OnComplete(() => {              //上升并销毁
+            Destroy(flutter);
         }));
     }
 

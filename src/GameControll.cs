@@ -422,8 +422,8 @@ public class GameControll : MonoBehaviour
 
     void FlushHightestScore()
     {
-        int index = PlayerPrefs.GetInt("HightestScore", 0);
-        if (m_score > index)
+        int hightScore = PlayerPrefs.GetInt("HightestScore", 0);
+        if (m_score > hightScore)
         {
             PlayerPrefs.SetInt("HightestScore", m_score);
         }
@@ -473,16 +473,16 @@ public class GameControll : MonoBehaviour
 
     public void CreatFlutter(string sorce)
     {
-        GameObject gaob = Instantiate(m_flutter, new Vector3(320, 606.4f, 0), Quaternion.identity);
-        gaob.transform.SetParent(GameObject.Find("Fullter").transform);
-        gaob.transform.localPosition = new Vector3(0, 20, 0);
-        gaob.transform.GetComponent<Text>().text = sorce;
-        gaob.transform.DOLocalMoveY(350, 0.3f);
+        GameObject flutter = Instantiate(m_flutter, new Vector3(320, 606.4f, 0), Quaternion.identity);
+        flutter.transform.SetParent(GameObject.Find("Fullter").transform);
+        flutter.transform.localPosition = new Vector3(0, 20, 0);
+        flutter.transform.GetComponent<Text>().text = sorce;
+        flutter.transform.DOLocalMoveY(350, 0.3f);
         Sequence sequence = DOTween.Sequence();
-        sequence.Append(gaob.transform.DOScale(1, 0.3f)).
-        Append(gaob.transform.DOLocalMoveY(500, 0.2f).OnComplete(delegate ()
+        sequence.Append(flutter.transform.DOScale(1, 0.3f)).
+        Append(flutter.transform.DOLocalMoveY(500, 0.2f).OnComplete(delegate ()
         {
-            Destroy(gaob);
+            Destroy(flutter);
         }));
     }
 

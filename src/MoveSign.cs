@@ -28,9 +28,9 @@ public class MoveSign : MonoBehaviour
                     // and must end up one below it.
                     posY -= GameControll.Instance.m_cylinderDistance * 2;
                     cylinder.transform.position = new Vector3(0, posY, 0);
-                    float posY1 = GameControll.Instance.m_moveSign.transform.position.y;
+                    float signPosY = GameControll.Instance.m_moveSign.transform.position.y;
                     // The new sign keeps the prefab's Y offset, added to the cylinder's new base.
-                    GameObject moveSign = Instantiate(GameControll.Instance.m_moveSign, new Vector3(0, posY1 + posY, 0), Quaternion.Euler(new Vector3(-90, 0, 0)));
+                    GameObject moveSign = Instantiate(GameControll.Instance.m_moveSign, new Vector3(0, signPosY + posY, 0), Quaternion.Euler(new Vector3(-90, 0, 0)));
                     moveSign.transform.SetParent(cylinder.transform);
                     GameControll.Instance.CreateItemsToCylinder(cylinder.tag);
                     Destroy(gameObject);
@@ -55,8 +55,8 @@ public class MoveSign : MonoBehaviour
                     float posY = cylinder.transform.position.y;
                     posY -= EndlessGameCtrl.Instance.m_cylinderDistance * 2;
                     cylinder.transform.position = new Vector3(0, posY, 0);
-                    float posY1 = EndlessGameCtrl.Instance.m_moveSign.transform.position.y;
-                    GameObject moveSign = Instantiate(EndlessGameCtrl.Instance.m_moveSign, new Vector3(0, posY1 + posY, 0), Quaternion.Euler(new Vector3(-90, 0, 0)));
+                    float signPosY = EndlessGameCtrl.Instance.m_moveSign.transform.position.y;
+                    GameObject moveSign = Instantiate(EndlessGameCtrl.Instance.m_moveSign, new Vector3(0, signPosY + posY, 0), Quaternion.Euler(new Vector3(-90, 0, 0)));
                     moveSign.transform.SetParent(cylinder.transform);
                     EndlessGameCtrl.Instance.CreateItemsToCylinder(cylinder.tag);
                     Destroy(gameObject);

@@ -78,17 +78,17 @@ public class StartLayer : MonoBehaviour
     /// </summary>
     private void OnSettingBtnClick()
     {
-        RectTransform rect = m_settingBtn.GetComponent<RectTransform>();
-        RectTransform rect1 = m_setBg.GetComponent<RectTransform>();
+        RectTransform btnRect = m_settingBtn.GetComponent<RectTransform>();
+        RectTransform bgRect = m_setBg.GetComponent<RectTransform>();
         if (m_isSetBgopen)
         {
-            rect.DORotate(new Vector3(0, 0, 0), m_rotateTime);
-            rect1.DOScaleX(0, m_rotateTime);
+            btnRect.DORotate(new Vector3(0, 0, 0), m_rotateTime);
+            bgRect.DOScaleX(0, m_rotateTime);
             m_isSetBgopen = false;
         } else
         {
-            rect1.DOScaleX(1, m_rotateTime);
-            rect.DORotate(new Vector3(0, 0, 180), m_rotateTime);
+            bgRect.DOScaleX(1, m_rotateTime);
+            btnRect.DORotate(new Vector3(0, 0, 180), m_rotateTime);
             m_isSetBgopen = true;
         }
     }
