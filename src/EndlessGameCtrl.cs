@@ -240,8 +240,7 @@ public class EndlessGameCtrl : MonoBehaviour
     //初始化创建水管
     void initPrefabsRandom(float y)
     {
-        GameObject cylinder;
-        cylinder = Instantiate(m_CylinderPrefab, new Vector3(0, y, 0), Quaternion.identity);
+        GameObject cylinder = Instantiate(m_CylinderPrefab, new Vector3(0, y, 0), Quaternion.identity);
         cylinder.transform.SetParent(m_mainCylinder.transform);
 
         // The first pipe always starts with a safe section on top so the egg has somewhere to land
@@ -485,8 +484,8 @@ public class EndlessGameCtrl : MonoBehaviour
         //读取配置文件的m_dataED的长度
         int prefabNum = m_dataED.Length - 1;
 
-        // Weights are scaled by 100 to integers, e.g. weights 0.5 and 0.3 become 50 and 30 and n
-        // is drawn from 0 to 79.
+        // Weights are scaled by 100, e.g. weights 5 and 3 become 500 and 300 and n is drawn from
+        // 0 to 799.
         int total = ProrityToInt(prefabNum);
         int n = UnityEngine.Random.Range(0, total);
 
@@ -519,43 +518,43 @@ public class EndlessGameCtrl : MonoBehaviour
         //根据得分不同返回不同权重数
         if (m_score >= 0 && m_score <= 50)
         {
-            n = (int)(m_dataED[index].weights[0] * 100);
+            n = m_dataED[index].weights[0] * 100;
         }
         else if (m_score > 50 && m_score <= 120)
         {
-            n = (int)(m_dataED[index].weights[1] * 100);
+            n = m_dataED[index].weights[1] * 100;
         }
         else if (m_score > 120 && m_score <= 180)
         {
-            n = (int)(m_dataED[index].weights[2] * 100);
+            n = m_dataED[index].weights[2] * 100;
         }
         else if (m_score > 180 && m_score <= 250)
         {
-            n = (int)(m_dataED[index].weights[3] * 100);
+            n = m_dataED[index].weights[3] * 100;
         }
         else if (m_score > 250 && m_score <= 300)
         {
-            n = (int)(m_dataED[index].weights[4] * 100);
+            n = m_dataED[index].weights[4] * 100;
         }
         else if (m_score > 300 && m_score <= 500)
         {
-            n = (int)(m_dataED[index].weights[5] * 100);
+            n = m_dataED[index].weights[5] * 100;
         }
         else if (m_score > 500 && m_score <= 800)
         {
-            n = (int)(m_dataED[index].weights[6] * 100);
+            n = m_dataED[index].weights[6] * 100;
         }
         else if (m_score > 800 && m_score <= 1500)
         {
-            n = (int)(m_dataED[index].weights[7] * 100);
+            n = m_dataED[index].weights[7] * 100;
         }
         else if (m_score > 1500 && m_score <= 3000)
         {
-            n = (int)(m_dataED[index].weights[8] * 100);
+            n = m_dataED[index].weights[8] * 100;
         }
         else if (m_score > 3000)
         {
-            n = (int)(m_dataED[index].weights[8] * 100);
+            n = m_dataED[index].weights[8] * 100;
         }
 
         return n;

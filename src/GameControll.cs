@@ -125,8 +125,7 @@ public class GameControll : MonoBehaviour
         m_scoreText.text = m_score.ToString();
         ReadGameData();
         m_curLevel.text = m_level.ToString();
-        int index = m_level + 1;
-        m_nextLevel.text = index.ToString();
+        m_nextLevel.text = (m_level + 1).ToString();
         RefreshSlider();
         // The first call (y == 0) fills the lower cylinder with platforms; the second only spawns
         // the upper cylinder shell, which is filled later through CreateItemsToCylinder.
@@ -556,8 +555,6 @@ public class GameControll : MonoBehaviour
     /// </summary>
     int ProrityToInt(int index)
     {
-        int rate = 0;
-        rate = m_dataLD[m_level].weights[index] * 100;
-        return rate;
+        return m_dataLD[m_level].weights[index] * 100;
     }
 }

@@ -235,8 +235,7 @@ public class UnityCallJava : MonoBehaviour {
     {
         if (m_curActivity != null)
         {
-           int res =  m_curActivity.Call<int>("getGiftCtrlFlagUse", giftId);
-           return res;
+            return m_curActivity.Call<int>("getGiftCtrlFlagUse", giftId);
         }
         // With no activity this returns 0, so callers cannot tell it apart from a native result of
         // 0.
@@ -311,8 +310,7 @@ public class UnityCallJava : MonoBehaviour {
     {
         if (m_curActivity != null)
         {
-            bool isBtn = m_curActivity.Call<bool>("isMoreGameBtn");
-            return isBtn;
+            return m_curActivity.Call<bool>("isMoreGameBtn");
         }
         // With no activity the button is reported as hidden.
         return false;
