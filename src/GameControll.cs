@@ -287,9 +287,9 @@ public class GameControll : MonoBehaviour
                 else
                 {
                     int index = ItemIndexWithPrority();
-                    // Random.Range with int bounds excludes the upper bound, so 4 picks one of the
-                    // four angles.
-                    GameObject item = Instantiate(m_prefabs[index], new Vector3(0, m_posY[i] + y, 0), Quaternion.Euler(new Vector3(-90, m_angles[UnityEngine.Random.Range(0, 4)], 0)));
+                    // Random.Range with int bounds excludes the upper bound, so m_angles.Length
+                    // picks one of the four angles.
+                    GameObject item = Instantiate(m_prefabs[index], new Vector3(0, m_posY[i] + y, 0), Quaternion.Euler(new Vector3(-90, m_angles[UnityEngine.Random.Range(0, m_angles.Length)], 0)));
                     item.transform.SetParent(cylinder.transform);
                 }
                 m_itemCount++;
