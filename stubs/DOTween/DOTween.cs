@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, OutQuad, OutCubic }
+    public enum Ease { OutQuad, OutCubic }
 
     public delegate void TweenCallback();
     public delegate T DOGetter<out T>();
@@ -40,7 +40,7 @@ namespace DG.Tweening
             if (m_apply == null) m_apply = m_setup();
             float t = m_duration > 0 ? position / m_duration : 1;
             if (m_ease == Ease.OutCubic) t = 1 - (1 - t) * (1 - t) * (1 - t);
-            else if (m_ease != Ease.Linear) t = 1 - (1 - t) * (1 - t);
+            else t = 1 - (1 - t) * (1 - t);
             m_apply(t);
         }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public float mass = 1f;
         /// <summary>The physics step moves a body along no frozen axis.</summary>
         public RigidbodyConstraints constraints;
 
@@ -30,7 +29,7 @@ namespace UnityEngine
             Vector3 away = transform.position - explosionPosition;
             float distance = away.magnitude;
             if (distance > explosionRadius) return;
-            velocity += away.normalized * (explosionForce * (1 - distance / explosionRadius) * Engine.FixedStep / mass);
+            velocity += away.normalized * (explosionForce * (1 - distance / explosionRadius) * Engine.FixedStep);
         }
     }
 

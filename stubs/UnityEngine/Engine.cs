@@ -303,7 +303,7 @@ namespace UnityEngine
 
     public enum KeyCode { None, Escape }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Moved }
 
     public struct Touch
     {
